@@ -78,7 +78,7 @@ namespace WcfRestService5
             if (!string.IsNullOrEmpty(file))
             {
                 //获取服务端保存文件的路径
-                string base22Path = HostingEnvironment.MapPath("~/Files");
+                string base22Path = HostingEnvironment.MapPath("~/files");
                 if (!Directory.Exists(base22Path))
                 {
                     Directory.CreateDirectory(base22Path);

@@ -1,0 +1,1 @@
+<%@ Application Inherits="WcfRestService5.Global" Language="C#" %>
