@@ -49,7 +49,13 @@ namespace Backend.Tests
         }
     }
 
-    public class ServiceTests : IClassFixture<ServiceFixture>
+    [CollectionDefinition("service")]
+    public class ServiceCollection : ICollectionFixture<ServiceFixture>
+    {
+    }
+
+    [Collection("service")]
+    public class ServiceTests
     {
         readonly HttpClient http;
         readonly string app = Path.Combine(ServiceFixture.Root, "002_WcfRestService5");
