@@ -94,6 +94,7 @@ namespace CallWcfRest
             // Passing false includes certificates that fail validation; col[0] throws when nothing
             // matches.
             X509Certificate2Collection col = store.Certificates.Find(X509FindType.FindBySubjectName, "ZalleTix", false);
+            store.Close();
             return col[0];
         }
     }

@@ -92,6 +92,12 @@ namespace WcfRestService5
                 using (FileStream fs = new FileStream(filepath, FileMode.Create, FileAccess.Write))
                 {
                     long length = WebOperationContext.Current.IncomingRequest.ContentLength;
+                    //分块传输时长度未知(-1)、直接复制整个请求流
+                    if (length < 0)
+                    {
+                        stream.CopyTo(fs);
+                        return true;
+                    }
                     Byte[] pic = new Byte[length];
                     //获取完整的请求流
                     int total = 0;

@@ -5,6 +5,7 @@ using System.ServiceModel.Web;
 using System.Web.Security;
 using System.Net;
 using System.Web;
+using System.Web.Configuration;
 
 namespace WcfRestService5
 {
@@ -18,7 +19,7 @@ namespace WcfRestService5
         [OperationContract,WebInvoke(UriTemplate="",Method="POST",BodyStyle=WebMessageBodyStyle.WrappedRequest)]
         public bool Login(string userName, string userPassword)
         {
-            if(userName=="welritia" && userPassword=="123")//如果登录成功
+            if(userName==WebConfigurationManager.AppSettings["UserName"] && userPassword==WebConfigurationManager.AppSettings["UserPassword"])//如果登录成功
             {
                 //创建身份验证对象
                 FormsAuthenticationTicket ticket = new FormsAuthenticationTicket(1, userName, DateTime.Now, DateTime.Now.AddMinutes(10), true, userName);
