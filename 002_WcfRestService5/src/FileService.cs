@@ -78,13 +78,13 @@ namespace WcfRestService5
             if (!string.IsNullOrEmpty(file))
             {
                 //获取服务端保存文件的路径
-                string base22Path = HostingEnvironment.MapPath("~/files");
-                if (!Directory.Exists(base22Path))
+                string basePath = HostingEnvironment.MapPath("~/files");
+                if (!Directory.Exists(basePath))
                 {
-                    Directory.CreateDirectory(base22Path);
+                    Directory.CreateDirectory(basePath);
                 }
                 //保存上传的文件
-                string filepath = ResolveInside(base22Path, file);
+                string filepath = ResolveInside(basePath, file);
                 if (filepath == null)
                 {
                     return false;
